@@ -13,6 +13,13 @@ internal sealed class Context(XGraphics graphics, TextStyle defaultStyle)
     internal XGraphics Graphics { get; set; } = graphics;
     internal TextStyle DefaultStyle { get; } = defaultStyle;
 
+    /// <summary>While the content is drawn, the part of the page that the sheet shows; null elsewhere.</summary>
+    internal (double Top, double Bottom)? Visible { get; set; }
+
+    /// <summary>False for a column item or table row that lies wholly outside the visible part.</summary>
+    internal bool Shows(double y, double height) =>
+        Visible is not { } v || (y + height > v.Top + 0.01 && y < v.Bottom - 0.01);
+
     /// <summary>A family that holds Turkish letters and the lira sign on each system.</summary>
     private static readonly string FontFamily = OperatingSystem.IsWindows() ? "Arial" : "DejaVu Sans";
 
@@ -169,7 +176,8 @@ internal sealed class Column : Element
         foreach (var item in Items)
         {
             var height = item.Measure(ctx, area.Width).Height;
-            item.Draw(ctx, new XRect(area.X, y, area.Width, height));
+            if (ctx.Shows(y, height))
+                item.Draw(ctx, new XRect(area.X, y, area.Width, height));
             y += height + Spacing;
         }
     }
@@ -253,8 +261,9 @@ internal sealed class Table : Element
         foreach (var row in Rows(area.Width))
         {
             var height = Height(ctx, row);
-            foreach (var (cell, x, w) in row)
-                cell.Draw(ctx, new XRect(area.X + x, y, w, height));
+            if (ctx.Shows(y, height))
+                foreach (var (cell, x, w) in row)
+                    cell.Draw(ctx, new XRect(area.X + x, y, w, height));
             y += height;
         }
     }

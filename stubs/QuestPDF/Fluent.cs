@@ -89,11 +89,13 @@ public class PageDescriptor
             ctx.Graphics = graphics;
 
             _header.Draw(ctx, new XRect(area.X, area.Y, area.Width, headerHeight));
-            // The whole content is drawn shifted up by what earlier sheets showed, clipped to this
-            // sheet's share of it.
+            // The content is drawn shifted up by what earlier sheets showed, clipped to this sheet's
+            // share of it; column items and table rows wholly outside that share are left out.
             var state = graphics.Save();
             graphics.IntersectClip(new XRect(area.X, area.Y + headerHeight, area.Width, end - start));
+            ctx.Visible = (area.Y + headerHeight, area.Y + headerHeight + end - start);
             _content.Draw(ctx, new XRect(area.X, area.Y + headerHeight - start, area.Width, contentHeight));
+            ctx.Visible = null;
             graphics.Restore(state);
             _footer.Draw(ctx, new XRect(area.X, area.Bottom - footerHeight, area.Width, footerHeight));
             _foreground.Draw(ctx, area);
