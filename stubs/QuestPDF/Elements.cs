@@ -14,7 +14,7 @@ internal sealed class Context(XGraphics graphics, TextStyle defaultStyle)
     internal TextStyle DefaultStyle { get; } = defaultStyle;
 
     /// <summary>While the content is drawn, the part of the page that the sheet shows; null elsewhere.</summary>
-    internal (double Top, double Bottom)? Visible { get; set; }
+    internal XRect? Visible { get; set; }
 
     /// <summary>False for a column item or table row that lies wholly outside the visible part.</summary>
     internal bool Shows(double y, double height) =>

@@ -92,8 +92,9 @@ public class PageDescriptor
             // The content is drawn shifted up by what earlier sheets showed, clipped to this sheet's
             // share of it; column items and table rows wholly outside that share are left out.
             var state = graphics.Save();
-            graphics.IntersectClip(new XRect(area.X, area.Y + headerHeight, area.Width, end - start));
-            ctx.Visible = (area.Y + headerHeight, area.Y + headerHeight + end - start);
+            var shown = new XRect(area.X, area.Y + headerHeight, area.Width, end - start);
+            graphics.IntersectClip(shown);
+            ctx.Visible = shown;
             _content.Draw(ctx, new XRect(area.X, area.Y + headerHeight - start, area.Width, contentHeight));
             ctx.Visible = null;
             graphics.Restore(state);
