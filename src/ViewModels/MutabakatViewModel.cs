@@ -55,8 +55,10 @@ namespace EczaneKasaTakip.ViewModels
         private async Task VeriYukleAsync()
         {
             Yukleniyor = true;
-            // While this flag is set, a date change does not start another load.
+            // While this flag is set, a date change does not start another load; this load then
+            // loads the new day itself once it is done.
             _yukluyorVeriYok = true;
+            var tarih = Tarih;
             try
             {
                 var veri = await _mutabakat.GunHazirlaAsync(Tarih);
@@ -85,6 +87,7 @@ namespace EczaneKasaTakip.ViewModels
                 HesaplaFark();
                 Yukleniyor = false;
             }
+            if (Tarih != tarih) await VeriYukleAsync();
         }
 
         /// <summary>

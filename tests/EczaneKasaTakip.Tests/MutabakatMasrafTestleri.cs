@@ -85,6 +85,36 @@ public class MutabakatMasrafTestleri
         Assert.Empty(await ortam.Al<IMutabakatRepository>().TumunuGetirAsync());
     }
 
+    [Fact]
+    public async Task YuklenirkenSecilenGununVerisiGelir()
+    {
+        using var ortam = await new TestOrtami().HazirAsync();
+        var asil = ortam.Al<IMutabakatServisi>();
+        await asil.KaydetAsync(new GunSonuMutabakat { Tarih = Bugun.AddDays(-1), SayilanNakit = 500 });
+        var servis = new BekletenMutabakatServisi(asil);
+        var vm = new MutabakatViewModel(servis, ortam.Dialog);
+
+        var yukleme = vm.YukleAsync();
+        vm.Tarih = Bugun.AddDays(-1);
+        servis.Kapi.SetResult();
+        await yukleme;
+
+        Assert.Equal((Bugun.AddDays(-1), true, 500m), (vm.Tarih, vm.KayitVar, vm.SayilanNakit));
+    }
+
+    /// <summary>Günü, test kapıyı açana dek hazırlamaz; gerisi gerçek servise gider.</summary>
+    private sealed class BekletenMutabakatServisi(IMutabakatServisi asil) : IMutabakatServisi
+    {
+        public TaskCompletionSource Kapi { get; } = new();
+        public async Task<GunSonuMutabakat> GunHazirlaAsync(DateTime gun) { await Kapi.Task; return await asil.GunHazirlaAsync(gun); }
+        public Task<GunSonuMutabakat> GunGetirAsync(DateTime gun) => asil.GunGetirAsync(gun);
+        public Task<decimal> GunlukGiderToplamiAsync(DateTime gun) => asil.GunlukGiderToplamiAsync(gun);
+        public Task<GunSonuMutabakat> KaydetAsync(GunSonuMutabakat m) => asil.KaydetAsync(m);
+        public Task SilAsync(DateTime gun) => asil.SilAsync(gun);
+        public Task<IReadOnlyList<GunSonuMutabakat>> SonKayitlarAsync(int adet) => asil.SonKayitlarAsync(adet);
+        public Task<IReadOnlyList<GunSonuMutabakat>> AralikGetirAsync(DateTime bas, DateTime son) => asil.AralikGetirAsync(bas, son);
+    }
+
     /// <summary>Fark = Otomasyon − (Sayılan − Açılış) − Kart − EFT − Gider − Veresiye.</summary>
     [Theory]
     [InlineData(0, MutabakatDurumu.Denk)]
