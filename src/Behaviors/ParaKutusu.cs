@@ -100,11 +100,13 @@ public static class ParaKutusu
             return;
         (decimal tutar, string dogru) = Hesapla(tb.Text);
         // The flag is set before writing Text so the nested TextChanged skips reprocessing. The
-        // caret goes to the end because the canonical text can change length.
+        // caret keeps its distance from the end, because the canonical text can change length in
+        // front of it.
+        int sondan = tb.Text.Length - tb.CaretIndex;
         tb.SetValue(IsleniyorProperty, true);
         if (tb.Text != dogru)
             tb.Text = dogru;
-        tb.CaretIndex = tb.Text.Length;
+        tb.CaretIndex = Math.Max(0, tb.Text.Length - sondan);
         tb.SetValue(IsleniyorProperty, false);
         // This runs after the flag is cleared, so TutarDegisti fires, finds matching text and
         // leaves it alone.
