@@ -55,12 +55,17 @@ public class PaylasimServisi : IPaylasimServisi
             var dtm = WinRT.MarshalInterface<DataTransferManager>.FromAbi(
                 interop.GetForWindow(hwnd, ref winrtDtmIid));
 
-            dtm.DataRequested += delegate(DataTransferManager sender, DataRequestedEventArgs e)
+            // The window's manager is the same on every share, so the handler removes itself once
+            // it has filled this share's data.
+            TypedEventHandler<DataTransferManager, DataRequestedEventArgs>? isleyici = null;
+            isleyici = delegate(DataTransferManager sender, DataRequestedEventArgs e)
             {
+                dtm.DataRequested -= isleyici;
                 var request = e.Request;
                 request.Data.Properties.Title = baslik;
                 request.Data.SetStorageItems(new[] { file });
             };
+            dtm.DataRequested += isleyici;
 
             // Returning here skips the Explorer and WhatsApp fallbacks; any exception above falls
             // through to them.
