@@ -65,11 +65,16 @@ public partial class MasrafViewModel : ObservableObject, IYuklenebilir
     private async Task VeriYukleAsync()
     {
         Yukleniyor = true;
+        var tarih = Tarih;
         try
         {
+            var kayitlar = await _servis.GunGetirAsync(tarih);
+            var toplam = await _servis.GunlukToplamAsync(tarih);
+            // A date change meanwhile has started its own load, which fills the list instead.
+            if (tarih != Tarih) return;
             Kayitlar.Clear();
-            foreach (var kayit in await _servis.GunGetirAsync(Tarih)) Kayitlar.Add(kayit);
-            GunlukToplam = await _servis.GunlukToplamAsync(Tarih);
+            foreach (var kayit in kayitlar) Kayitlar.Add(kayit);
+            GunlukToplam = toplam;
         }
         catch (Exception hata) { _dialog.Hata("Masraflar yüklenirken bir hata oluştu:\n" + hata.Message, "Hata"); }
         finally { Yukleniyor = false; }
@@ -87,12 +92,10 @@ public partial class MasrafViewModel : ObservableObject, IYuklenebilir
         {
             if (DuzenlemeModu && SeciliKayit is not null)
             {
+                // The changes go to a copy, so a rejected update leaves the listed record as it was.
                 // Only the date part is kept, and the time of day is dropped.
-                SeciliKayit.Tarih = GirisTarihi.Date;
-                SeciliKayit.Kategori = GirisKategori;
-                SeciliKayit.Tutar = GirisTutar;
-                SeciliKayit.Aciklama = GirisAciklama;
-                await _servis.GuncelleAsync(SeciliKayit);
+                var guncel = new Masraf { Id = SeciliKayit.Id, OlusturmaTarihi = SeciliKayit.OlusturmaTarihi, Tarih = GirisTarihi.Date, Kategori = GirisKategori, Tutar = GirisTutar, Aciklama = GirisAciklama };
+                await _servis.GuncelleAsync(guncel);
                 _dialog.Bilgi("Masraf kaydı güncellendi.", "Bilgi");
             }
             else
