@@ -48,8 +48,12 @@ public partial class App : Application
             {
             }
             MessageBox.Show("Beklenmeyen bir hata oluştu:\n\n" + args.Exception.Message, "Eczane Kasa Takip Sistemi", MessageBoxButton.OK, MessageBoxImage.Error);
-            // Marking the exception handled keeps the program running after the message.
+            // Marking the exception handled keeps the program running after the message. A start
+            // that failed before the main window, with no dialog left open, would stay alive with
+            // no window in explicit shutdown mode, so it ends here.
             args.Handled = true;
+            if (ShutdownMode == ShutdownMode.OnExplicitShutdown && !Windows.Cast<Window>().Any(p => p.IsVisible))
+                Shutdown(-1);
         };
         TaskScheduler.UnobservedTaskException += (_, args) =>
         {
