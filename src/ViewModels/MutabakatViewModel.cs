@@ -29,7 +29,7 @@ namespace EczaneKasaTakip.ViewModels
         [ObservableProperty] private string _durumMetni = "Kasa Denk";
         [ObservableProperty] private bool _kayitVar;
         [ObservableProperty] private bool _yukleniyor;
-        private bool _yukluyorVeriYok;
+        private bool _otomatikYuklemeKapali;
 
         public MutabakatViewModel(IMutabakatServisi mutabakat, IDialogServisi dialog)
         {
@@ -45,9 +45,9 @@ namespace EczaneKasaTakip.ViewModels
             // from loading too, so the single load below runs once.
             if (Tarih.Date != DateTime.Today)
             {
-                _yukluyorVeriYok = true;
+                _otomatikYuklemeKapali = true;
                 Tarih = DateTime.Today;
-                _yukluyorVeriYok = false;
+                _otomatikYuklemeKapali = false;
             }
             await VeriYukleAsync();
         }
@@ -57,7 +57,7 @@ namespace EczaneKasaTakip.ViewModels
             Yukleniyor = true;
             // While this flag is set, a date change does not start another load; this load then
             // loads the new day itself once it is done.
-            _yukluyorVeriYok = true;
+            _otomatikYuklemeKapali = true;
             var tarih = Tarih;
             try
             {
@@ -83,7 +83,7 @@ namespace EczaneKasaTakip.ViewModels
             {
                 // This recomputes once all fields are set, even if loading failed. The per-field
                 // hooks fire during loading with half-updated values.
-                _yukluyorVeriYok = false;
+                _otomatikYuklemeKapali = false;
                 HesaplaFark();
                 Yukleniyor = false;
             }
@@ -93,7 +93,7 @@ namespace EczaneKasaTakip.ViewModels
         /// <summary>
         /// The load runs without being awaited. VeriYukleAsync shows its own errors in a dialog.
         /// </summary>
-        partial void OnTarihChanged(DateTime value) { if (!_yukluyorVeriYok) _ = VeriYukleAsync(); }
+        partial void OnTarihChanged(DateTime value) { if (!_otomatikYuklemeKapali) _ = VeriYukleAsync(); }
 
         partial void OnSayilanNakitChanged(decimal value) => HesaplaFark();
         partial void OnAcilisNakdiChanged(decimal value) => HesaplaFark();
