@@ -73,7 +73,7 @@ public class PdfRaporServisi : IPdfRaporServisi
     {
         if (_logo != null) return _logo;
         var info = WpfApp.GetResourceStream(
-            new System.Uri("pack://application:,,,/Assets/ekts.png"));
+            new Uri("pack://application:,,,/Assets/ekts.png"));
         using var ms = new MemoryStream();
         // Assets/ekts.png must be built into the application as a resource. If it is missing, the
         // null-forgiving access throws here.
@@ -90,10 +90,10 @@ public class PdfRaporServisi : IPdfRaporServisi
 
     public string GeciciYol(string dosyaAdi)
     {
-        string klasor = System.IO.Path.Combine(
-            System.IO.Path.GetTempPath(), "EczaneKasaTakip");
-        System.IO.Directory.CreateDirectory(klasor);
-        return System.IO.Path.Combine(klasor, dosyaAdi);
+        string klasor = Path.Combine(
+            Path.GetTempPath(), "EczaneKasaTakip");
+        Directory.CreateDirectory(klasor);
+        return Path.Combine(klasor, dosyaAdi);
     }
 
     public void GunlukOlustur(GunlukRapor rapor, string yol)
@@ -140,8 +140,8 @@ public class PdfRaporServisi : IPdfRaporServisi
                         ("Giderler", Tl(rapor.GiderToplami)),
                         ("Veresiye", Tl(rapor.VeresiyeToplami)),
                         ("Kasa Farkı", Tl(rapor.KasaFarki)),
-                        ("Durum", rapor.Durum?.ToString() is null
-                            ? "-" : DurumMetni(rapor.Durum!.Value)),
+                        ("Durum", rapor.Durum is null
+                            ? "-" : DurumMetni(rapor.Durum.Value)),
                         ("Nöbet Durumu", rapor.Nobetci ? "Nöbet Günü" : "Normal Gün")
                     }));
 
@@ -364,12 +364,12 @@ public class PdfRaporServisi : IPdfRaporServisi
             });
     }
 
-    private static void BolumBasligi(QuestPDF.Infrastructure.IContainer c, string metin)
+    private static void BolumBasligi(IContainer c, string metin)
     {
         c.Text(metin).FontSize(14).Bold().FontColor(Kirmizi);
     }
 
-    private static void OzetTablo(QuestPDF.Infrastructure.IContainer c, (string Ad, string Deger)[] satirlar)
+    private static void OzetTablo(IContainer c, (string Ad, string Deger)[] satirlar)
     {
         c.Table(tablo =>
         {
@@ -389,19 +389,19 @@ public class PdfRaporServisi : IPdfRaporServisi
         });
     }
 
-    private static void BaslikHucre(QuestPDF.Fluent.TableDescriptor tablo, string metin)
+    private static void BaslikHucre(TableDescriptor tablo, string metin)
     {
         tablo.Cell().Background(Kirmizi).Padding(6)
             .Text(metin).FontColor("#FFFFFF").SemiBold().FontSize(9.5f);
     }
 
-    private static void Hucre(QuestPDF.Fluent.TableDescriptor tablo, string metin)
+    private static void Hucre(TableDescriptor tablo, string metin)
     {
         tablo.Cell().BorderBottom(1).BorderColor("#EEF1F5").Padding(6)
             .Text(metin).FontSize(9.5f);
     }
 
-    private static void HucreVurgu(QuestPDF.Fluent.TableDescriptor tablo, string metin)
+    private static void HucreVurgu(TableDescriptor tablo, string metin)
     {
         tablo.Cell().Background(Kirmizi).Padding(6)
             .Text(metin).FontColor("#FFFFFF").SemiBold().FontSize(9.5f);
