@@ -93,7 +93,7 @@ public partial class MainViewModel : ObservableObject
     }
 
     /// <summary>Son sürümü kontrol eder, yeni sürüm varsa uyarı gösterir.</summary>
-    private async System.Threading.Tasks.Task SurumKontrolAsync()
+    private async Task SurumKontrolAsync()
     {
         var surum = await _surum.KontrolEtAsync();
         // A null result leaves the banner hidden and the download link unset.
